@@ -64,6 +64,7 @@ namespace plugins
 
             if (url.StartsWith("https"))
             {
+                System.Net.ServicePointManager.ServerCertificateValidationCallback = ValidaCertificado;
                 ws.ClientCertificates.Add(certificado);
             }
 
@@ -158,6 +159,7 @@ namespace plugins
 
                 if (url.StartsWith("https"))
                 {
+                    System.Net.ServicePointManager.ServerCertificateValidationCallback = ValidaCertificado;
                     ws.ClientCertificates.Add(certificado);
                 }
                
@@ -218,6 +220,7 @@ namespace plugins
 
                 if (url.StartsWith("https"))
                 {
+                    System.Net.ServicePointManager.ServerCertificateValidationCallback = ValidaCertificado;
                     ws.ClientCertificates.Add(certificado);
                 }
 
@@ -278,6 +281,7 @@ namespace plugins
 
                 if (url.StartsWith("https"))
                 {
+                    System.Net.ServicePointManager.ServerCertificateValidationCallback = ValidaCertificado;
                     ws.ClientCertificates.Add(certificado);
                 }
                
