@@ -107,7 +107,7 @@ namespace plugins
             BeltaroEnviarLoteRps(envio, url, certificado, ref resposta);
  
             string chaveAcesso = envio.EnviarLoteRpsEnvio.LoteRps.CpfCnpj.Item+"."+
-                                 envio.EnviarLoteRpsEnvio.LoteRps.ListaRps[0].InfDeclaracaoPrestacaoServico.Rps.IdentificacaoRps.Serie + "." + envio.EnviarLoteRpsEnvio.LoteRps.ListaRps[0].InfDeclaracaoPrestacaoServico.Rps.IdentificacaoRps.Numero;
+                                 envio.EnviarLoteRpsEnvio.LoteRps.ListaRps[0].InfDeclaracaoPrestacaoServico.Rps.IdentificacaoRps.Serie + "." + long.Parse(envio.EnviarLoteRpsEnvio.LoteRps.ListaRps[0].InfDeclaracaoPrestacaoServico.Rps.IdentificacaoRps.Numero);
           
             resposta = LeArquivoControle(chaveAcesso, "ConsultarLoteRpsResposta");
         }
@@ -333,7 +333,7 @@ namespace plugins
             if (psDado == null)
                 return "";
             if (psDado.Length > piTam)
-                return psDado.Substring(0, piTam-1);
+                return psDado.Substring(0, piTam);
             return psDado;
         }
 #endregion
@@ -369,7 +369,7 @@ namespace plugins
                 orignf.ComplementoTomador = MudaNullVazio(origDados.ListaRps[0].InfDeclaracaoPrestacaoServico.Tomador.Endereco.Complemento);
                 orignf.BairroTomador = FormataTamanho(origDados.ListaRps[0].InfDeclaracaoPrestacaoServico.Tomador.Endereco.Bairro,40);
                 orignf.CEPTomador = FormataCep(origDados.ListaRps[0].InfDeclaracaoPrestacaoServico.Tomador.Endereco.Cep);
-                orignf.EmailTomador = MudaNullVazio(origDados.ListaRps[0].InfDeclaracaoPrestacaoServico.Tomador.Contato.Email);
+                orignf.EmailTomador = MudaNullVazio(origDados.ListaRps[0].InfDeclaracaoPrestacaoServico.Tomador.Contato?.Email);
             }
             else
             {
@@ -392,7 +392,7 @@ namespace plugins
                     observacaoRps+=orig.ComplementoRps[i].Observacao;
                 }
                 if (observacaoRps.Length > 200)
-                    orignf.Observacao = observacaoRps.Substring(0, 199);
+                    orignf.Observacao = observacaoRps.Substring(0, 200);
                 else
                     orignf.Observacao = observacaoRps;
 
@@ -420,6 +420,14 @@ namespace plugins
                 orignf.LocalPrestacao = nfse_NFEletronica.NFEEletronicaDadosNotaFiscalLocalPrestacao.Item1;
                 orignf.DescricaoLocalPrestacao = orig.ComplementoLote.DadosPrestador.Endereco.Endereco;
                 orignf.DescricaoLocalPrestacaoComplementar = MudaNullVazio(orig.ComplementoLote.DadosPrestador.Endereco.Complemento);
+            }
+            else if (origDados.ListaRps[0].InfDeclaracaoPrestacaoServico.Tomador == null)
+            {
+                //sem tomador o local de prestacao fica so com o municipio do servico
+                orignf.LocalPrestacao = nfse_NFEletronica.NFEEletronicaDadosNotaFiscalLocalPrestacao.Item4;
+                orignf.DescricaoLocalPrestacaoComplementar = "";
+                orignf.CidadeLocalPrestacao = origDados.ListaRps[0].InfDeclaracaoPrestacaoServico.Servico.CodigoMunicipio.ToString();
+                orignf.ValorAliquotaLocalPrestacao = origDados.ListaRps[0].InfDeclaracaoPrestacaoServico.Servico.Valores.Aliquota;
             }
             else
             {
@@ -474,7 +482,7 @@ namespace plugins
             {
                 qtdImpostos++;
             }
-            if (origDados.ListaRps[0].InfDeclaracaoPrestacaoServico.Servico.Valores.ValorIss > 0)
+            if (origDados.ListaRps[0].InfDeclaracaoPrestacaoServico.Servico.Valores.ValorIss > 0 && origDados.ListaRps[0].InfDeclaracaoPrestacaoServico.Servico.IssRetido == 1)
             {
                 qtdImpostos++;
             }
@@ -813,7 +821,7 @@ namespace plugins
                 envio.Item = new nfsetipos.ListaMensagemRetorno();
                 ConverteListaMensagemRetornoConsNum(orig, (nfsetipos.ListaMensagemRetorno)envio.Item);
             }
-            else //Retorno de Dados da nota, caso exista mais de uma preencher uma lista.
+            else if (orig.DadosNotaFiscal != null) //Retorno de Dados da nota, caso exista mais de uma preencher uma lista.
             {                
                 envio.Item = new nfsetipos.ConsultarNfseFaixaRespostaListaNfse();
                 nfsetipos.tcCompNfse[] auxlista = new nfsetipos.tcCompNfse[1];
@@ -1280,7 +1288,7 @@ namespace plugins
                     resposta += "<ListaMensagemRetorno>"+
                                    "<MensagemRetorno>"+
                                      "<Codigo>" + codigo + "</Codigo>"+
-                                     "<Mensagem>" + erro + "</Mensagem>"+
+                                     "<Mensagem>" + System.Security.SecurityElement.Escape(erro) + "</Mensagem>"+
                                      "<Correcao></Correcao>"+
                                    "</MensagemRetorno>";
 
@@ -1293,7 +1301,7 @@ namespace plugins
 
                         resposta += "<MensagemRetorno>" +
                                      "<Codigo>" + codigo + "</Codigo>" +
-                                     "<Mensagem>" + erro + "</Mensagem>" +
+                                     "<Mensagem>" + System.Security.SecurityElement.Escape(erro) + "</Mensagem>" +
                                      "<Correcao></Correcao>" +
                                    "</MensagemRetorno>";
                     }

@@ -105,6 +105,13 @@ namespace plugin_cecam.tests
             Assert.Equal("ConsultarLoteRpsResposta", Raiz(resposta).Name.LocalName);
             Assert.Equal(new[] { "4" }, Valores(resposta, "Situacao"));
             Assert.Equal(new[] { "1", "2" }, Valores(resposta, "Numero"));
+
+            // numero do RPS com zeros a esquerda
+            var comZeros = Pedido<nfsetipos.BeltaroEnviarLoteRpsEnvio>("EnviarLoteRpsSincrono");
+            comZeros.EnviarLoteRpsEnvio.LoteRps.ListaRps[0].InfDeclaracaoPrestacaoServico.Rps.IdentificacaoRps.Numero = "0003";
+            plugin.BeltaroEnviarLoteRpsSincrono(comZeros, url, null, 1, 0, ref resposta);
+            Assert.Equal(new[] { "4" }, Valores(resposta, "Situacao"));
+            Assert.Equal(new[] { "2", "3" }, Valores(resposta, "Numero"));
         }
 
         [Fact]
@@ -185,7 +192,7 @@ namespace plugin_cecam.tests
         }
 
         [Fact]
-        public void RpsSemTomadorEServicoForaDoMunicipioDoPrestador()
+        public void RpsSemTomadorOuSemContatoEServicoForaDoMunicipioDoPrestador()
         {
             var semTomador = Lote();
             semTomador.EnviarLoteRpsEnvio.LoteRps.ListaRps[0].InfDeclaracaoPrestacaoServico.Tomador = null;
@@ -195,6 +202,17 @@ namespace plugin_cecam.tests
             rps.Rps.IdentificacaoRps.Numero = "2";
             rps.Servico.CodigoMunicipio = rps.Tomador.Endereco.CodigoMunicipio;
             EnviarLote(foraDoMunicipio);
+            var semTomadorFora = Lote();
+            rps = semTomadorFora.EnviarLoteRpsEnvio.LoteRps.ListaRps[0].InfDeclaracaoPrestacaoServico;
+            rps.Rps.IdentificacaoRps.Numero = "3";
+            rps.Servico.CodigoMunicipio = rps.Tomador.Endereco.CodigoMunicipio;
+            rps.Tomador = null;
+            Assert.Equal(new[] { "A.3" }, Valores(EnviarLote(semTomadorFora), "Protocolo"));
+            var semContato = Lote();
+            rps = semContato.EnviarLoteRpsEnvio.LoteRps.ListaRps[0].InfDeclaracaoPrestacaoServico;
+            rps.Rps.IdentificacaoRps.Numero = "4";
+            rps.Tomador.Contato = null;
+            Assert.Equal(new[] { "A.4" }, Valores(EnviarLote(semContato), "Protocolo"));
 
             string nota1 = ConsultarNfseRps("1"), nota2 = ConsultarNfseRps("2");
             Assert.Equal(new[] { "11111111111" }, Valores(nota1, "Cpf"));
