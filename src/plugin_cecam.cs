@@ -566,7 +566,7 @@ namespace plugins
             sw.WriteLine(BuscaChaveConfigurador(envio));
             sw.Close();
 
-            string numrps = "" + envio.EnviarLoteRpsEnvio.LoteRps.ListaRps[0].InfDeclaracaoPrestacaoServico.Rps.IdentificacaoRps.Serie + "." + long.Parse(envio.EnviarLoteRpsEnvio.LoteRps.ListaRps[0].InfDeclaracaoPrestacaoServico.Rps.IdentificacaoRps.Numero);
+            string numrps = envio.EnviarLoteRpsEnvio.LoteRps.ListaRps[0].InfDeclaracaoPrestacaoServico.Rps.IdentificacaoRps.Serie + "." + long.Parse(envio.EnviarLoteRpsEnvio.LoteRps.ListaRps[0].InfDeclaracaoPrestacaoServico.Rps.IdentificacaoRps.Numero);
             pathArquivo = envio.EnviarLoteRpsEnvio.LoteRps.CpfCnpj.Item +"."+ numrps;
             sw = new StreamWriter("lotes\\"+pathArquivo);
 
@@ -656,7 +656,6 @@ namespace plugins
                     envio.Item = new nfsetipos.ConsultarLoteRpsRespostaListaNfse();
                     nfsetipos.tcCompNfse[] auxlista = new nfsetipos.tcCompNfse[1];
                     auxlista[0] = new nfsetipos.tcCompNfse();
-                    nfse_ConsultaNotaRetorno.ISSEConsultaNotaRetornoDadosNotaFiscal geraldados = new nfse_ConsultaNotaRetorno.ISSEConsultaNotaRetornoDadosNotaFiscal();
                     auxlista[0].Nfse = new nfsetipos.tcNfse();
                     auxlista[0].Nfse.versao = "2.00";
                     auxlista[0].Nfse.InfNfse = new nfsetipos.tcInfNfse();
@@ -830,9 +829,6 @@ namespace plugins
                 auxlista[0].Nfse.versao = "2.00";
                 auxlista[0].Nfse.InfNfse = new nfsetipos.tcInfNfse();
                 nfsetipos.tcInfNfse nfseDest = auxlista[0].Nfse.InfNfse;
-                nfse_ConsultaNotaRetorno.ISSEConsultaNotaRetorno auxorig = new nfse_ConsultaNotaRetorno.ISSEConsultaNotaRetorno();
-                nfse_ConsultaNotaRetorno.ISSEConsultaNotaRetornoDadosNotaFiscal auxorigDados = new nfse_ConsultaNotaRetorno.ISSEConsultaNotaRetornoDadosNotaFiscal();
-                auxorigDados = orig.DadosNotaFiscal[0];
                 ConverteNfse(orig.DadosNotaFiscal[0], nfseDest);
                 ((nfsetipos.ConsultarNfseFaixaRespostaListaNfse)envio.Item).CompNfse = auxlista;
             }
@@ -1059,9 +1055,7 @@ namespace plugins
         {
             nfseDest.Id = dados.ChaveValidacao;
 
-            string AnoAtual = DateTime.Today.ToString("yyyy");
             DateTime dtConv;
-            if (System.DateTime.TryParse(dados.Emissao, out dtConv)) { AnoAtual = dtConv.ToString("yyyy"); }
             nfseDest.Numero = dados.NumeroNF.ToString();
 
             nfseDest.CodigoVerificacao = dados.ChaveValidacao;
@@ -1076,16 +1070,12 @@ namespace plugins
   
             if (dados.DadosImpostosNotaFiscal != null)
             {
-                nfse_ConsultaNotaRetorno.ISSEConsultaNotaRetornoDadosNotaFiscalDadosImpostosNotaFiscal[] arrayImpNotaFiscalRetorno = new nfse_ConsultaNotaRetorno.ISSEConsultaNotaRetornoDadosNotaFiscalDadosImpostosNotaFiscal[dados.DadosImpostosNotaFiscal.Length];
                 decimal auxValorTotalImpostos = 0;
                 int tamImpNfe = dados.DadosImpostosNotaFiscal.Length;
 
                 for (int j = 0; j < tamImpNfe; j++)
                 {
-                    arrayImpNotaFiscalRetorno[j] = new nfse_ConsultaNotaRetorno.ISSEConsultaNotaRetornoDadosNotaFiscalDadosImpostosNotaFiscal();
-
-                    arrayImpNotaFiscalRetorno[j] = dados.DadosImpostosNotaFiscal[j];
-                    auxValorTotalImpostos += arrayImpNotaFiscalRetorno[j].ValorImposto;
+                    auxValorTotalImpostos += dados.DadosImpostosNotaFiscal[j].ValorImposto;
                 }
                 nfseDest.ValoresNfse.ValorLiquidoNfse = dados.DadosItensNotaFiscal.ValorItem - auxValorTotalImpostos;
             }
@@ -1187,12 +1177,10 @@ namespace plugins
 
             //Pegando o Elemento Raiz CLIENTES Empresas
             XmlNode raiz = XDoc.FirstChild.NextSibling;
-            XmlNode emp;
 
             //percorre o nó Empresa
-            foreach (XmlNode node in raiz)
+            foreach (XmlNode emp in raiz)
             {
-                emp = node;
                 // Busca empresa por CPF/CNPJ
                 if (emp.FirstChild.InnerText == pscnpj)
                 {
@@ -1222,9 +1210,7 @@ namespace plugins
         public static string LeArquivoControle(string psNomeArquivo, string psNomeTagPai)
         {
             //COPIANDO PARA VARIAVEL USADA NA FUNCAO BuscaTipoDocumento
-            string psCnpjPrestador = psNomeArquivo;
-            string[] array = psCnpjPrestador.Split('.');
-            psCnpjPrestador = array[0];
+            string psCnpjPrestador = psNomeArquivo.Split('.')[0];
 
             string resposta;
             try
