@@ -298,11 +298,11 @@ namespace plugins
                 nfse_CancelaNFeRetorno.ISSECancelaNFeRetorno retornoCecam;
                 retornoCecam = (nfse_CancelaNFeRetorno.ISSECancelaNFeRetorno)serializer.Deserialize(arqRequest);
 
-                nfsetipos.CancelarNfseResposta RetornoGenerico = ConverteCancelarNfseResposta(retornoCecam, envio);
+                nfsetipos.CancelarNfseResposta retornoGenerico = ConverteCancelarNfseResposta(retornoCecam, envio);
 
                 arqRequest = new MemoryStream(512000);
                 serializerRequest = new XmlSerializer(typeof(nfsetipos.CancelarNfseResposta));
-                serializerRequest.Serialize(arqRequest, RetornoGenerico);
+                serializerRequest.Serialize(arqRequest, retornoGenerico);
                 arqRequest.Seek(0, System.IO.SeekOrigin.Begin);
                 bufferRequest = new byte[arqRequest.Length];
                 arqRequest.Read(bufferRequest, 0, (int)arqRequest.Length);
@@ -641,19 +641,19 @@ namespace plugins
 
         public nfsetipos.ConsultarLoteRpsResposta ConverteConsultarLoteRpsResposta(nfse_ConsultaNotaRetorno.ISSEConsultaNotaRetorno orig)
         {
-            nfsetipos.ConsultarLoteRpsResposta envio = new nfsetipos.ConsultarLoteRpsResposta();
+            nfsetipos.ConsultarLoteRpsResposta resposta = new nfsetipos.ConsultarLoteRpsResposta();
             if (orig.Erro != null) //Retorno de erro
             {
-                envio.Situacao = 3;
-                envio.Item = new nfsetipos.ListaMensagemRetorno();
-                ConverteListaMensagemRetornoConsRps(orig, (nfsetipos.ListaMensagemRetorno)envio.Item);
+                resposta.Situacao = 3;
+                resposta.Item = new nfsetipos.ListaMensagemRetorno();
+                ConverteListaMensagemRetornoConsRps(orig, (nfsetipos.ListaMensagemRetorno)resposta.Item);
             }
             else
             {
                 if (orig.DadosNotaFiscal != null)//Retorno de Dados da nota, caso exista mais de uma preencher uma lista.
                 {
-                    envio.Situacao = 4;
-                    envio.Item = new nfsetipos.ConsultarLoteRpsRespostaListaNfse();
+                    resposta.Situacao = 4;
+                    resposta.Item = new nfsetipos.ConsultarLoteRpsRespostaListaNfse();
                     nfsetipos.tcCompNfse[] auxlista = new nfsetipos.tcCompNfse[1];
                     auxlista[0] = new nfsetipos.tcCompNfse();
                     auxlista[0].Nfse = new nfsetipos.tcNfse();
@@ -661,14 +661,14 @@ namespace plugins
                     auxlista[0].Nfse.InfNfse = new nfsetipos.tcInfNfse();
                     nfsetipos.tcInfNfse nfseDest = auxlista[0].Nfse.InfNfse;
                     ConverteNfse(orig.DadosNotaFiscal[0], nfseDest);
-                    ((nfsetipos.ConsultarLoteRpsRespostaListaNfse)envio.Item).CompNfse = auxlista;
+                    ((nfsetipos.ConsultarLoteRpsRespostaListaNfse)resposta.Item).CompNfse = auxlista;
                 }
                 else
                 {
                     nfsecomum.Log.WriteLine("ERRO: resposta não identificada");
                 }
             }
-            return envio;
+            return resposta;
         }
 
         public nfse_ConsultaNota.ISSEConsultaNota ConverteConsultarNfseRpsEnvio(nfsetipos.ConsultarNfseRpsEnvio orig)
@@ -697,7 +697,7 @@ namespace plugins
             }
 
             pathArquivo = pathArquivo + "." + orig.IdentificacaoRps.Serie + "." + long.Parse(orig.IdentificacaoRps.Numero);
-            string chaveValidacao = "";
+            string lote = "";
 
             try
             {
@@ -710,7 +710,7 @@ namespace plugins
                     linha = sr.ReadLine();
                     linha = sr.ReadLine();
                     linha = sr.ReadLine();
-                    chaveValidacao = sr.ReadLine();
+                    lote = sr.ReadLine();
                 }
                 else
                 {
@@ -732,11 +732,11 @@ namespace plugins
             envio.Filtro.TipoDocumento = "000";
             try
             {
-                envio.Filtro.Lote = decimal.Parse(chaveValidacao);
+                envio.Filtro.Lote = decimal.Parse(lote);
             }
             catch
             {
-                nfsecomum.Log.WriteLine("ERRO: ao converter o número do lote \"" + chaveValidacao + "\" do arquivo de controle: \"" + pathArquivo + "\"");
+                nfsecomum.Log.WriteLine("ERRO: ao converter o número do lote \"" + lote + "\" do arquivo de controle: \"" + pathArquivo + "\"");
             }
 
             return envio;
@@ -744,27 +744,27 @@ namespace plugins
 
         public nfsetipos.ConsultarNfseRpsResposta ConverteConsultarNfseRpsResposta(nfse_ConsultaNotaRetorno.ISSEConsultaNotaRetorno orig, string psCnpjPrestador)
         {
-            nfsetipos.ConsultarNfseRpsResposta envio = new nfsetipos.ConsultarNfseRpsResposta();
+            nfsetipos.ConsultarNfseRpsResposta resposta = new nfsetipos.ConsultarNfseRpsResposta();
             if (orig.Erro != null) //Retorno de erro
             {
-                envio.Item = new nfsetipos.ListaMensagemRetorno();
-                ConverteListaMensagemRetornoRps(orig, (nfsetipos.ListaMensagemRetorno)envio.Item);
+                resposta.Item = new nfsetipos.ListaMensagemRetorno();
+                ConverteListaMensagemRetornoRps(orig, (nfsetipos.ListaMensagemRetorno)resposta.Item);
             }
             else
             {
                 if (orig.DadosNotaFiscal != null)//Retorno de Dados da nota, caso exista mais de uma preencher uma lista.
                 {
-                    nfsetipos.tcCompNfse auxlista = new nfsetipos.tcCompNfse();
-                    auxlista.Nfse = new nfsetipos.tcNfse();
-                    auxlista.Nfse.InfNfse = new nfsetipos.tcInfNfse();
+                    nfsetipos.tcCompNfse auxCompNfse = new nfsetipos.tcCompNfse();
+                    auxCompNfse.Nfse = new nfsetipos.tcNfse();
+                    auxCompNfse.Nfse.InfNfse = new nfsetipos.tcInfNfse();
                     nfse_ConsultaNotaRetorno.ISSEConsultaNotaRetornoDadosNotaFiscal auxorigDados = orig.DadosNotaFiscal[0];
 
-                    nfsetipos.tcInfNfse auxnfseDest = auxlista.Nfse.InfNfse;
+                    nfsetipos.tcInfNfse auxnfseDest = auxCompNfse.Nfse.InfNfse;
 
                     SalvaArqChaveValidacao(psCnpjPrestador, auxorigDados.NumeroNF.ToString(), auxorigDados.Lote, auxorigDados.ChaveValidacao);
 
                     ConverteNfse(auxorigDados, auxnfseDest);
-                    envio.Item = auxlista;
+                    resposta.Item = auxCompNfse;
                 }
                 else
                 {
@@ -772,7 +772,7 @@ namespace plugins
                 }
             }
 
-            return envio;
+            return resposta;
         }
 
         public nfse_ConsultaNota.ISSEConsultaNota ConverteConsultarNfseEnvio(nfsetipos.ConsultarNfseFaixaEnvio orig)
@@ -814,15 +814,15 @@ namespace plugins
 
         public nfsetipos.ConsultarNfseFaixaResposta ConverteConsultarNfseResposta(nfse_ConsultaNotaRetorno.ISSEConsultaNotaRetorno orig)
         {
-            nfsetipos.ConsultarNfseFaixaResposta envio = new nfsetipos.ConsultarNfseFaixaResposta();
+            nfsetipos.ConsultarNfseFaixaResposta resposta = new nfsetipos.ConsultarNfseFaixaResposta();
             if (orig.Erro != null) //Retorno de erro
             {
-                envio.Item = new nfsetipos.ListaMensagemRetorno();
-                ConverteListaMensagemRetornoConsNum(orig, (nfsetipos.ListaMensagemRetorno)envio.Item);
+                resposta.Item = new nfsetipos.ListaMensagemRetorno();
+                ConverteListaMensagemRetornoConsNum(orig, (nfsetipos.ListaMensagemRetorno)resposta.Item);
             }
             else if (orig.DadosNotaFiscal != null) //Retorno de Dados da nota, caso exista mais de uma preencher uma lista.
             {                
-                envio.Item = new nfsetipos.ConsultarNfseFaixaRespostaListaNfse();
+                resposta.Item = new nfsetipos.ConsultarNfseFaixaRespostaListaNfse();
                 nfsetipos.tcCompNfse[] auxlista = new nfsetipos.tcCompNfse[1];
                 auxlista[0] = new nfsetipos.tcCompNfse();
                 auxlista[0].Nfse = new nfsetipos.tcNfse();
@@ -830,9 +830,9 @@ namespace plugins
                 auxlista[0].Nfse.InfNfse = new nfsetipos.tcInfNfse();
                 nfsetipos.tcInfNfse nfseDest = auxlista[0].Nfse.InfNfse;
                 ConverteNfse(orig.DadosNotaFiscal[0], nfseDest);
-                ((nfsetipos.ConsultarNfseFaixaRespostaListaNfse)envio.Item).CompNfse = auxlista;
+                ((nfsetipos.ConsultarNfseFaixaRespostaListaNfse)resposta.Item).CompNfse = auxlista;
             }
-            return envio;
+            return resposta;
         }
 
         public nfse_CancelaNFe.ISSECancelaNFe ConverteCancelarNfseEnvio(nfsetipos.CancelarNfseEnvio orig)
